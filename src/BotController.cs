@@ -324,7 +324,7 @@ public class BotController : MonoBehaviour
                     PickupGear(itm.itemName);
                     Destroy(closestItem.gameObject);
                 }
-                else if (itm.itemType == Item.ItemType.Weapons)
+                else if (itm.itemType == Item.ItemType.Weapon)
                 {
                     WeaponItem weapon = itm.GetComponent<WeaponItem>();
 
@@ -572,7 +572,7 @@ public class BotController : MonoBehaviour
                 PickupGear(itm.itemName);
                 Destroy(closestItem.gameObject);
             }
-            else if (itm.itemType == Item.ItemType.Weapons)
+            else if (itm.itemType == Item.ItemType.Weapon)
             {
                 WeaponItem weapon = itm.GetComponent<WeaponItem>();
 
