@@ -101,7 +101,7 @@ public class BotControllerOptimized : MonoBehaviour
                 targetPosition.y = botManager.GetLandingHeightPosition(targetPosition);
             }
 
-            else if ((targetPosition.x - transform.position.x) > 2)
+            else if (headingPosition.magnitude > 2)
             {
                 // Keeps the current vertical speed so gravity keeps building while the bot glides
                 // forward.

@@ -33,7 +33,7 @@ namespace UnityEngine
         public static void RegisterScene(string name, Action build) => scenes[name] = build;
         internal static void RequestScene(string name) => pendingScene = name;
 
-        internal static void Report(Exception e)
+        public static void Report(Exception e)
         {
             ExceptionCount++;
             Console.Error.WriteLine(e);

@@ -59,6 +59,8 @@ namespace UnityEngine
             return default;
         }
 
+        public T[] GetComponents<T>() => components.Where(c => !c.destroyed).OfType<T>().ToArray();
+
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
         public Component AddComponent(Type type) => Engine.Add(this, type, true);
 
