@@ -119,7 +119,7 @@ namespace Host
                 if (o.GetComponent<InputField>() is InputField f) s.AppendLine($"  {o.name} (input): \"{f.text}\"");
                 if (o.GetComponent<Slider>() is Slider sl) s.AppendLine($"  {o.name} (slider): {sl.value}");
             }
-            s.AppendLine("  Panels: " + string.Join(", ", Engine.Objects.Where(o => o.activeInHierarchy && o.tag == Scenes.PanelTag).Select(o => o.name)));
+            s.AppendLine("  Panels: " + string.Join(", ", Engine.Objects.Where(o => o.activeInHierarchy && o.tag == Scenes.PanelTag).Select(o => o.GetComponent<MeshRenderer>() is MeshRenderer r ? $"{o.name} (model, {r.material?.name})" : o.name)));
             if (GUI.Labels.Count > 0) s.AppendLine("  GUI labels: " + string.Join(", ", GUI.Labels));
             GameManager manager = GameObject.FindGameObjectWithTag("Manager")?.GetComponent<GameManager>();
             if (manager == null) return s.ToString();

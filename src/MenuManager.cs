@@ -44,7 +44,7 @@ public class MenuManager : MonoBehaviour {
 
     private void Awake() {
         
-        ZPlayerPrefs.Initialize("YOUR_PASSWORD", "YOUR_SALT");
+        ZPlayerPrefs.Initialize("YOUR_PREFS_PASSWORD", "YOUR_PREFS_SALT");
 
         // On the first run the native resolution is recorded; later runs restore the stored one in
         // fullscreen.

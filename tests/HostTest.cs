@@ -11,9 +11,18 @@ namespace Tests
         protected readonly string prefsFile = Path.Combine(Path.GetTempPath(), "prefs-" + Guid.NewGuid() + ".json");
         protected readonly StringWriter output = new StringWriter();
 
+        readonly TextWriter console = Console.Out;
+
         protected HostTest()
         {
             Environment.SetEnvironmentVariable("PLAYERPREFS_FILE", prefsFile);
+            Console.SetOut(output);
+            Launch();
+        }
+
+        // Starts the game again on the same prefs file.
+        protected static void Launch()
+        {
             Engine.Clear();
             Host.Program.Start();
         }
@@ -26,8 +35,13 @@ namespace Tests
         }
 
         protected static GameObject Named(string name) => Engine.Objects.First(o => o.name == name);
+        protected static string Text(string name) => Named(name).GetComponent<UnityEngine.UI.Text>().text;
         protected static T Manager<T>() => GameObject.FindGameObjectWithTag("Manager").GetComponent<T>();
 
-        public void Dispose() => File.Delete(prefsFile);
+        public void Dispose()
+        {
+            Console.SetOut(console);
+            File.Delete(prefsFile);
+        }
     }
 }
