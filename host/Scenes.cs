@@ -513,7 +513,7 @@ namespace Host
                 GameObject w = Obj(n, weapons, active: false);
                 w.With<BotWeapon>(b =>
                 {
-                    (b.type, b.range, b.rateOfFire, b.damage, b.force) = ((BotWeapon.weaponType)gun.type, n == "Sniper Rifle" ? 300 : 120, gun.rate * 2, gun.damage / 2, 10);
+                    (b.type, b.range, b.rateOfFire, b.damage, b.force) = ((BotWeapon.weaponType)gun.type, n == "Sniper Rifle" ? 300 : 120, gun.rate * 2, gun.damage / 4, 10);
                     (b.shotSound, b.reloadSound, b.layer) = (new AudioClip(n + " Shot"), new AudioClip("Reload"), (1 << GroundLayer) | (1 << PlayerLayer) | (1 << HitboxLayer));
                     (b.bulletHole, b.dirtBulletHole, b.concreteBulletHole, b.metalBulletHole, b.blood) =
                         (effects["Bullet Hole"], effects["Dirt Bullet Hole"], effects["Concrete Bullet Hole"], effects["Metal Bullet Hole"], effects["Blood"]);

@@ -38,6 +38,50 @@ namespace Tests
         protected static string Text(string name) => Named(name).GetComponent<UnityEngine.UI.Text>().text;
         protected static T Manager<T>() => GameObject.FindGameObjectWithTag("Manager").GetComponent<T>();
 
+        protected static GameManager Game => Manager<GameManager>();
+        protected static GameObject Me => Game.localPlayer;
+
+        // Loads World and runs its first frame: everyone spawned up in the sky.
+        protected GameObject StartMatch(int seed = 1)
+        {
+            Run("seed " + seed, "scene World", "run 0.05");
+            return Me;
+        }
+
+        // Bots stop where they are, high up and far away, so the player's own jobs run alone.
+        protected static void CalmBots()
+        {
+            foreach (Bot bot in GameObject.FindGameObjectsWithTag("Player").Select(p => p.GetComponent<Bot>()).Where(b => b != null))
+            {
+                bot.GetComponent<BotControllerOptimized>().enabled = false;
+                bot.transform.position = new Vector3(bot.transform.position.x, 900, bot.transform.position.z);
+            }
+        }
+
+        // Puts the player just above the ground at x, z and lets it land there.
+        protected void LandAt(float x, float z)
+        {
+            Me.transform.position = new Vector3(x, Terrain.activeTerrain.SampleHeight(new Vector3(x, 0, z)) + 1.5f, z);
+            Run("run 2");
+        }
+
+        protected static Item Prefab(string itemName) =>
+            Game.GetComponent<ItemManager>().items.Concat(Game.GetComponent<ItemManager>().rareItems).First(i => i.itemName == itemName);
+
+        // Drops an item on the ground where the landed player, looking 35 degrees down, faces it.
+        protected GameObject PutInFront(string itemName)
+        {
+            Vector3 p = Me.transform.position + Me.transform.forward * 2.2f;
+            p.y = Terrain.activeTerrain.SampleHeight(p);
+            return UnityEngine.Object.Instantiate(Prefab(itemName).gameObject, p, Quaternion.identity);
+        }
+
+        protected void LookDown()
+        {
+            Me.GetComponent<Look>().currentRotation.x = 35;
+            Run("run 0.1");
+        }
+
         public void Dispose()
         {
             Console.SetOut(console);
