@@ -223,10 +223,7 @@ namespace Host
             GameObject crosshair = Ui("Crosshair", hud, 960, 540, panel: true);
             crosshair.With<CanvasGroup>();
             manager.crosshair = crosshair.With<Crosshair>(c => (c.damping, c.radiusRange) = (10, new Vector2(20, 60)));
-            Ui("Top", crosshair, 0, 20).With<Image>();
-            Ui("Left", crosshair, -20, 0).With<Image>();
-            Ui("Right", crosshair, 20, 0).With<Image>();
-            Ui("Bottom", crosshair, 0, -20).With<Image>();
+            foreach (string arm in new[] { "Top", "Left", "Right", "Bottom" }) Ui(arm, crosshair).With<Image>();
             manager.hitMarker = Ui("Hit Marker", hud, 960, 540, panel: true, active: false);
             manager.hitMarker.With<Image>();
             manager.damageIndicator = (RectTransform)Ui("Damage Indicator", hud, 960, 540).transform;
@@ -494,10 +491,10 @@ namespace Host
             controller.spine = spine.transform;
             GameObject middle = Hitbox("Middle Spine", spine, Vector3.zero, new Vector3(0.5f, 0.4f, 0.3f));
             GameObject head = Hitbox("Head", spine, new Vector3(0, 0.75f, 0), new Vector3(0.3f, 0.3f, 0.3f));
-            Hitbox("Left Leg", o, new Vector3(-0.15f, -0.4f, 0), new Vector3(0.2f, 0.4f, 0.2f));
-            Hitbox("Right Leg", o, new Vector3(0.15f, -0.4f, 0), new Vector3(0.2f, 0.4f, 0.2f));
-            Hitbox("Left Knee", o, new Vector3(-0.15f, -0.8f, 0), new Vector3(0.2f, 0.4f, 0.2f));
-            Hitbox("Right Knee", o, new Vector3(0.15f, -0.8f, 0), new Vector3(0.2f, 0.4f, 0.2f));
+            Hitbox("Left Leg", o, new Vector3(-0.12f, -0.4f, 0), new Vector3(0.25f, 0.4f, 0.25f));
+            Hitbox("Right Leg", o, new Vector3(0.12f, -0.4f, 0), new Vector3(0.25f, 0.4f, 0.25f));
+            Hitbox("Left Knee", o, new Vector3(-0.12f, -0.8f, 0), new Vector3(0.25f, 0.4f, 0.25f));
+            Hitbox("Right Knee", o, new Vector3(0.12f, -0.8f, 0), new Vector3(0.25f, 0.4f, 0.25f));
             bot.chestPlate = Obj("Chestplate", middle, active: false);
             bot.heavyChestPlate = Obj("Heavy Chestplate", middle, active: false);
             bot.helmet = Obj("Helmet", head, active: false);

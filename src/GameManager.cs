@@ -284,6 +284,7 @@ public class GameManager : MonoBehaviour
         killFeedAnimator.SetTrigger("Show");
         killFeed.text = "KILLED " + killed;
         playersKilledCount.text = playersKilled.ToString() + " KILLS";
+        StartCoroutine(HideKillFeed());
     }
 
     IEnumerator HideKillFeed()
