@@ -190,7 +190,7 @@ namespace Host
             deathCamera.With<VignetteAndChromaticAberration>();
             manager.gas = Obj("Gas", prefabs);
             manager.gas.tag = "Gas";
-            manager.gas.transform.localScale = new Vector3(1000, 500, 1000);
+            manager.gas.transform.localScale = new Vector3(600, 500, 600);
             manager.gas.With<Collider>();
 
             Item[] items = WeaponNames.Select(n => BuildItem(prefabs, n, Item.ItemType.Weapon, Guns[n].magazine))

@@ -109,6 +109,9 @@ namespace Tests
             Run("run 5");
             Assert.Equal("", Text("Kill Feed"));
             Assert.Equal("", Text("Kills"));
+            Assert.Contains(Engine.Objects, o => o.name == "Dead Bot(Clone)");
+            Run("run 5");
+            Assert.DoesNotContain(Engine.Objects, o => o.name == "Dead Bot(Clone)");
         }
 
         [Fact]
