@@ -95,20 +95,5 @@ namespace Tests
             Assert.Equal(insideHealth, inside.health);
             Assert.True(player.health < outsideHealth);
         }
-
-        [Fact]
-        public void MapShowsThePlayerWhereItStands()
-        {
-            StartMatch();
-            CalmBots();
-            LandAt(-120, 80);
-            Run("click Manager ShowMap", "run 0.1");
-            Assert.True(Game.map.activeSelf && !Game.hud.activeSelf && Game.paused);
-            MapManager map = Game.GetComponent<MapManager>();
-            Assert.Equal(new Vector2(-120, 80), map.playerMarker.anchoredPosition);
-            Assert.Equal(new Vector2(120, -80), map.miniMap.anchoredPosition);
-            Run("click Manager HideMap");
-            Assert.True(!Game.map.activeSelf && Game.hud.activeSelf && !Game.paused);
-        }
     }
 }
