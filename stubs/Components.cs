@@ -10,13 +10,11 @@ namespace UnityEngine
         readonly Dictionary<string, bool> bools = new Dictionary<string, bool>();
         readonly Dictionary<int, float> layerWeights = new Dictionary<int, float>();
         public float speed = 1;
-        public string lastTrigger { get; private set; }
+        string lastTrigger;
 
         public void SetBool(string name, bool value) => bools[name] = value;
-        public bool GetBool(string name) => bools.TryGetValue(name, out bool v) && v;
         public void SetTrigger(string name) => lastTrigger = name;
         public void SetLayerWeight(int layerIndex, float weight) => layerWeights[layerIndex] = weight;
-        public float GetLayerWeight(int layerIndex) => layerWeights.TryGetValue(layerIndex, out float w) ? w : 0;
     }
 
     public class AudioClip : Object

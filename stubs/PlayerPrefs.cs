@@ -33,7 +33,7 @@ namespace UnityEngine
         }
 
         public static bool HasKey(string key) => Data.ints.ContainsKey(key) || Data.floats.ContainsKey(key) || Data.strings.ContainsKey(key);
-        public static void DeleteKey(string key)
+        static void DeleteKey(string key)
         {
             Data.ints.Remove(key);
             Data.floats.Remove(key);
