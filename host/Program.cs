@@ -129,9 +129,12 @@ namespace Host
                 int health = p.GetComponent<Player>()?.health ?? p.GetComponent<Bot>().health;
                 s.AppendLine($"  Player {who} at {p.transform.position} health {health}");
             }
+            GameObject[] items = GameObject.FindGameObjectsWithTag("Item");
+            s.AppendLine("  Items by town: " + string.Join(", ", GameObject.FindGameObjectsWithTag("Town")
+                .Select(t => $"{t.transform.position} {items.Count(i => Vector3.Distance(i.transform.position, t.transform.position) < 30)}")));
             GameObject me = manager.localPlayer;
             if (me == null || !me.activeInHierarchy) return s.ToString();
-            foreach (GameObject item in GameObject.FindGameObjectsWithTag("Item"))
+            foreach (GameObject item in items)
             {
                 Vector3 to = item.transform.position - me.transform.position;
                 if (to.magnitude > 30) continue;

@@ -322,6 +322,8 @@ namespace Host
             data.treeInstances = Enumerable.Range(0, 60).Select(i => new TreeInstance { position = new Vector3(i * 37 % 100 / 100f, 0, i * 61 % 100 / 100f) }).ToArray();
             Terrain terrain = o.With<Terrain>(t => t.terrainData = data);
             o.With<TerrainCollider>();
+            o.With<TerrainSurface>();
+            o.With<Utility>();
             o.With<TerrainGeneration>(g =>
             {
                 (g.beachHeight, g.beachSize, g.cliffSteepness, g.detailGrassDensity, g.treeHeight, g.maskTreshold) = (6, 2, 40, 8, 8, 0.5f);
