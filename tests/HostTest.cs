@@ -16,6 +16,7 @@ namespace Tests
         protected HostTest()
         {
             Environment.SetEnvironmentVariable("PLAYERPREFS_FILE", prefsFile);
+            System.Globalization.CultureInfo.CurrentCulture = System.Globalization.CultureInfo.InvariantCulture;
             Console.SetOut(output);
             Launch();
         }
