@@ -58,7 +58,7 @@ namespace Host
         static GameObject Find(string name) =>
             Engine.Objects.FirstOrDefault(o => o.name == name && o.activeInHierarchy);
 
-        public static void Execute(string line, TextWriter output)
+        static void Execute(string line, TextWriter output)
         {
             List<string> w = Split(line);
             if (w.Count == 0) return;
@@ -109,7 +109,7 @@ namespace Host
             else output.WriteLine("no active input field or slider named " + objectName);
         }
 
-        public static string Show()
+        static string Show()
         {
             StringBuilder s = new StringBuilder();
             s.AppendLine($"== {Engine.SceneName}, time {Time.time:F2} s");

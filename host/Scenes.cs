@@ -295,7 +295,7 @@ namespace Host
 
         // An island of hills spanning -400..400, a low band for beaches at its rim and a plateau
         // with cliffs.
-        public static float IslandHeight(float x, float z)
+        static float IslandHeight(float x, float z)
         {
             float h = 20 + 8 * (float)(Math.Sin(x / 53) * Math.Cos(z / 47));
             float r = Mathf.Sqrt(x * x + z * z);

@@ -106,7 +106,6 @@ namespace UnityEngine
             GUI.labels.Clear();
             ExceptionCount = 0;
             Screen.width = 1920;
-            Screen.height = 1080;
             PlayerPrefs.Unload();
         }
 
@@ -366,14 +365,12 @@ namespace UnityEngine
     public static class Screen
     {
         public static int width { get; internal set; } = 1920;
-        public static int height { get; internal set; } = 1080;
         public static Resolution currentResolution => new Resolution { width = 1920, height = 1080 };
         public static int sleepTimeout { get; set; }
         public static void SetResolution(int width, int height, bool fullscreen)
         {
             if (width < 1 || height < 1) return;
             Screen.width = width;
-            Screen.height = height;
         }
     }
 

@@ -64,7 +64,6 @@ namespace UnityEngine
             return d < 1e-15f ? 0 : (float)(Math.Acos(Mathf.Clamp(Dot(a, b) / d, -1, 1)) * Mathf.Rad2Deg);
         }
         public static Vector3 Lerp(Vector3 a, Vector3 b, float t) { t = Mathf.Clamp01(t); return a + (b - a) * t; }
-        public static Vector3 ClampMagnitude(Vector3 v, float max) => v.sqrMagnitude > max * max ? v.normalized * max : v;
         public override string ToString() => $"({x:F1}, {y:F1}, {z:F1})";
     }
 
@@ -119,11 +118,10 @@ namespace UnityEngine
         }
         static float Wrap(float a) { a %= 360; return a < 0 ? a + 360 : a; }
 
-        public static Quaternion LookRotation(Vector3 forward) => LookRotation(forward, Vector3.up);
-        public static Quaternion LookRotation(Vector3 forward, Vector3 up)
+        public static Quaternion LookRotation(Vector3 forward)
         {
             if (forward.sqrMagnitude < 1e-10f) return identity;
-            Vector3 f = forward.normalized, r = Vector3.Cross(up, f);
+            Vector3 f = forward.normalized, r = Vector3.Cross(Vector3.up, f);
             if (r.sqrMagnitude < 1e-10f) r = Vector3.right;
             r = r.normalized;
             Vector3 u = Vector3.Cross(f, r);
@@ -181,7 +179,6 @@ namespace UnityEngine
         public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
         public static float InverseLerp(float a, float b, float v) => a != b ? Clamp01((v - a) / (b - a)) : 0;
         public static float Min(float a, float b) => a < b ? a : b;
-        public static float Max(float a, float b) => a > b ? a : b;
         public static float Abs(float v) => Math.Abs(v);
         public static float Sqrt(float v) => (float)Math.Sqrt(v);
         public static float Atan2(float y, float x) => (float)Math.Atan2(y, x);

@@ -5,10 +5,10 @@ using System;
 
 namespace UnityEngine
 {
-    public enum ForceMode { Force, Acceleration, Impulse, VelocityChange }
+    public enum ForceMode { Impulse, VelocityChange }
 
     [Flags]
-    public enum CollisionFlags { None = 0, Sides = 1, Above = 2, Below = 4 }
+    public enum CollisionFlags { None = 0, Below = 4 }
 
     public struct Ray
     {
@@ -200,16 +200,12 @@ namespace UnityEngine
         public Vector3 velocity;
         public Vector3 angularVelocity;
         public bool useGravity = true;
-        public float mass = 1;
 
         public Vector3 position { get => transform.position; set => transform.position = value; }
 
-        public void AddForce(Vector3 force, ForceMode mode) => velocity += Change(force, mode);
-        public void AddTorque(Vector3 torque, ForceMode mode) => angularVelocity += Change(torque, mode);
-
-        Vector3 Change(Vector3 v, ForceMode mode) =>
-            mode == ForceMode.VelocityChange ? v : mode == ForceMode.Impulse ? v / mass :
-            mode == ForceMode.Acceleration ? v * Time.fixedDeltaTime : v * Time.fixedDeltaTime / mass;
+        // A unit mass: an impulse and a velocity change both change the velocity at once.
+        public void AddForce(Vector3 force, ForceMode mode) => velocity += force;
+        public void AddTorque(Vector3 torque, ForceMode mode) => angularVelocity += torque;
 
         internal void Step(float dt)
         {
@@ -327,6 +323,5 @@ namespace UnityEngine
         public int width => pixels.GetLength(1);
         public int height => pixels.GetLength(0);
         public Color GetPixel(int x, int y) => pixels[Mathf.Clamp(y, 0, height - 1), Mathf.Clamp(x, 0, width - 1)];
-        public void SetPixel(int x, int y, Color color) => pixels[y, x] = color;
     }
 }

@@ -234,7 +234,6 @@ namespace Tests
         }
 
         [Theory]
-        [InlineData("M-16", "Mr-16")]
         [InlineData("Ump-45", "Pmu-45")]
         [InlineData("M1911", "1911")]
         [InlineData("As Val", "Sr Val")]

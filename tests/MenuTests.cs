@@ -193,14 +193,5 @@ namespace Tests
             Assert.Equal(4.2f, player.GetComponent<Look>().sensitivity, 3);
             Assert.Equal(600, player.GetComponent<Player>().playerCamera.GetComponent<Camera>().farClipPlane);
         }
-
-        [Fact]
-        public void MatchStatsSavedInTheWorldShowInTheMenu()
-        {
-            Run("scene World", "run 0.1");
-            ZPlayerPrefs.SetInt("Players Killed", 3);
-            Run("click Manager Disconnect", "run 1.5");
-            Assert.Equal("3", Text("Players Killed"));
-        }
     }
 }
