@@ -288,16 +288,16 @@ public class BotControllerOptimized : MonoBehaviour
             }
         }
 
-        // Player search runs every 10th frame. FindClosestPlayer may return null when no other
-        // player exists, so targetPlayer is used here unchecked.
+        // Player search runs every 10th frame. FindClosestPlayer returns null when no other
+        // player exists, and the bot then acts as if nobody were in sight.
         if (Time.frameCount % 10 == 0)
         {
             if (bot.geared && !stuck)
             {
                 targetPlayer = botManager.FindClosestPlayer(gameObject, transform.position);
-                targetPosition = targetPlayer.transform.position;
+                targetPosition = targetPlayer != null ? targetPlayer.transform.position : targetPosition;
 
-                float distance = Vector3.Distance(transform.position, targetPlayer.transform.position);
+                float distance = targetPlayer != null ? Vector3.Distance(transform.position, targetPlayer.transform.position) : Mathf.Infinity;
                 float weaponRange = currentWeapon.range;
 
                 // Range bands: beyond half range the bot walks and fires at 2 to 4 times the base

@@ -59,11 +59,9 @@ public class BotWeapon : MonoBehaviour
 
     void Update()
     {
-        // semiAutomatic has no firing branch, but sound and the reload check still run each frame
-        // while shooting.
         if (shooting && canShoot && currentMagazine >= 1)
         {
-            if (type == weaponType.automatic)
+            if (type == weaponType.automatic || type == weaponType.semiAutomatic)
             {
                 Shot();
                 StartCoroutine(NextShoot(currentRate));

@@ -26,8 +26,10 @@ namespace Tests
             Assert.Equal(0, Engine.ExceptionCount);
         }
 
-        [Fact]
-        public void AnArmedBotShootsThePlayerInSight()
+        [Theory]
+        [InlineData("Ak-47")]
+        [InlineData("Sks")]
+        public void AnArmedBotShootsThePlayerInSight(string weapon)
         {
             StartMatch();
             CalmBots();
@@ -36,14 +38,36 @@ namespace Tests
             bot.transform.position = Me.transform.position + new Vector3(0, 0, 20);
             bot.GetComponent<Parachute>().landed = true;
             bot.GetComponent<BotControllerOptimized>().enabled = true;
-            UnityEngine.Object.Instantiate(Prefab("Ak-47").gameObject, bot.transform.position + Vector3.down, Quaternion.identity);
+            UnityEngine.Object.Instantiate(Prefab(weapon).gameObject, bot.transform.position + Vector3.down, Quaternion.identity);
             Run("run 4");
-            Assert.True(bot.geared);
+            Assert.True(bot.geared && bot.currentWeapon.currentMagazine < bot.currentWeapon.magazineSize);
             Player player = Me.GetComponent<Player>();
             Assert.True(player.health < 100);
             Assert.Equal(player.health, Named("Health Bar").GetComponent<UnityEngine.UI.Slider>().value);
             Assert.True(Named("Damage Indicator").GetComponent<CanvasGroup>().alpha > 0);
             Assert.True(Game.painImage.color.a > 0);
+            Assert.Equal(0, Engine.ExceptionCount);
+        }
+
+        [Fact]
+        public void TheLastBotAliveStopsShootingAndHeadsForTheSafeZone()
+        {
+            StartMatch();
+            CalmBots();
+            LandAt(0, 60);
+            Bot bot = Bots[0];
+            foreach (Bot other in Bots.Skip(1)) other.Damage(200, "Head", Vector3.zero, 0, false);
+            bot.transform.position = Me.transform.position + new Vector3(0, 0, 20);
+            bot.GetComponent<Parachute>().landed = true;
+            bot.GetComponent<BotControllerOptimized>().enabled = true;
+            UnityEngine.Object.Instantiate(Prefab("Ak-47").gameObject, bot.transform.position + Vector3.down, Quaternion.identity);
+            Run("run 1");
+            Me.GetComponent<Player>().Damage(200, bot.username, bot.transform.position);
+            Vector3 gas = UnityEngine.Object.Instantiate(Game.gas, bot.transform.position + new Vector3(100, 0, 0), Quaternion.identity).transform.position;
+            float before = Vector3.Distance(bot.transform.position, gas);
+            Run("run 3");
+            Assert.False(bot.currentWeapon.shooting);
+            Assert.True(Vector3.Distance(bot.transform.position, gas) < before - 5);
             Assert.Equal(0, Engine.ExceptionCount);
         }
 
