@@ -104,7 +104,7 @@ namespace Host
             menu.headshotsKilledValue = Label("Headshots", menu.mainMenu);
             menu.info = Label("Info", menu.mainMenu);
 
-            menu.settings = Ui("Settings", menu.menu, panel: true);
+            menu.settings = Ui("Settings", menu.menu, panel: true, active: false);
             menu.usernameField = Ui("Username", menu.settings).With<InputField>();
             menu.graphicsQualitySlider = Ui("Graphics Quality", menu.settings).With<Slider>();
             menu.graphicsQualityValue = Label("Graphics Quality Value", menu.settings);

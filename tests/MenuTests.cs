@@ -21,6 +21,8 @@ namespace Tests
             Run("run 1");
             Assert.False(Shown("Connection"));
             Assert.True(Shown("Main Menu"));
+            Assert.False(Shown("Settings"));
+            Run("click Manager OpenSettings");
             Assert.Matches("^Player[0-9]+$", Named("Username").GetComponent<UnityEngine.UI.InputField>().text);
             Assert.Equal(new[] { "3", "0.5", "1000", "100%", "0", "0" },
                 new[] { "Graphics Quality Value", "Look Sensitivity Value", "Rendering Distance Value", "Resolution Scale Value", "Coins", "Matches Won" }.Select(Text));
@@ -44,14 +46,14 @@ namespace Tests
         [Fact]
         public void SettingsFollowTheSlidersAndComeBackOnTheNextLaunch()
         {
-            Run("run 1.5", "set Username Ana", "set \"Graphics Quality\" 5", "set \"Look Sensitivity\" 0.8",
+            Run("run 1.5", "click Manager OpenSettings", "set Username Ana", "set \"Graphics Quality\" 5", "set \"Look Sensitivity\" 0.8",
                 "set \"Rendering Distance\" 600", "set \"Resolution Scale\" 50", "run 0.1");
             Assert.Equal(new[] { "5", "0.8", "600", "50%" },
                 new[] { "Graphics Quality Value", "Look Sensitivity Value", "Rendering Distance Value", "Resolution Scale Value" }.Select(Text));
             Assert.Equal(5, QualitySettings.GetQualityLevel());
 
             Launch();
-            Run("run 1.5");
+            Run("run 1.5", "click Manager OpenSettings");
             Assert.Equal("Ana", Named("Username").GetComponent<UnityEngine.UI.InputField>().text);
             Assert.Equal(new[] { "5", "0.8", "600", "50%" },
                 new[] { "Graphics Quality Value", "Look Sensitivity Value", "Rendering Distance Value", "Resolution Scale Value" }.Select(Text));
@@ -62,7 +64,7 @@ namespace Tests
         {
             Run("run 1.5", "click Manager OpenShop");
             Assert.True(Shown("Shop"));
-            Assert.False(Shown("Main Menu"));
+            Assert.False(Shown("Main Menu") || Shown("Settings"));
             Assert.Equal("Button Click", Named("Manager").GetComponent<AudioSource>().clip.name);
 
             Run("click Manager OpenLoadout", "click Manager SelectWeapon Ak-47", "click Manager SelectSkin Ak-47,Default");
@@ -184,7 +186,7 @@ namespace Tests
         [Fact]
         public void PlayConnectsThenLoadsTheWorldWithTheSavedSettings()
         {
-            Run("run 1.5", "set \"Look Sensitivity\" 0.8", "set \"Rendering Distance\" 600", "click Manager Play", "run 0.5");
+            Run("run 1.5", "click Manager OpenSettings", "set \"Look Sensitivity\" 0.8", "set \"Rendering Distance\" 600", "click Manager OpenMainMenu", "click Manager Play", "run 0.5");
             Assert.True(Shown("Connection"));
             Run("run 1");
             Assert.Equal("World", Engine.SceneName);
