@@ -23,7 +23,6 @@ namespace UnityEngine
         public override int GetHashCode() => base.GetHashCode();
         public override string ToString() => name;
 
-        public static T Instantiate<T>(T original) where T : Object => Engine.Copy(original, null, Quaternion.identity);
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => Engine.Copy(original, position, rotation);
         public static void Destroy(Object obj) => Engine.Destroy(obj, 0);
         public static void Destroy(Object obj, float t) => Engine.Destroy(obj, t);

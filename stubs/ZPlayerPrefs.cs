@@ -24,10 +24,10 @@ public static class ZPlayerPrefs
         PlayerPrefs.SetString(Name(name), Convert.ToBase64String(iv) + ":" + Convert.ToBase64String(data));
     }
 
-    public static int GetInt(string name, int defaultValue = 0)
+    public static int GetInt(string name)
     {
         string stored = PlayerPrefs.GetString(Name(name));
-        if (stored == "") return defaultValue;
+        if (stored == "") return 0;
         using Aes aes = Aes.Create();
         aes.Key = key;
         string[] parts = stored.Split(':');

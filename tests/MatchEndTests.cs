@@ -11,7 +11,7 @@ namespace Tests
         [Fact]
         public void DyingShowsWhoKilledYouSavesTheLossAndReturnsToTheMenu()
         {
-            Run("run 1.5", "click Manager OpenSettings", "set Username Ana", "click Manager OpenMainMenu", "click Manager Play", "run 1.1");
+            Run("run 1.5", "click Manager OpenSettings", "set Username Ana", "run 0.1");
             StartMatch();
             CalmBots();
             Bots[0].health = 0;

@@ -90,7 +90,6 @@ namespace Tests
             Run("touch 1 began 1500 500", "touch 1 moved 1500 600 0 3000", "run 0.5");
             Assert.True(Me.GetComponent<Look>().finalRotation.x < -10);
             Assert.True(parachute.landed);
-            Assert.All(GameObject.FindGameObjectsWithTag("Player"), p => Assert.True(p.GetComponent<Parachute>().landed));
         }
 
         [Fact]

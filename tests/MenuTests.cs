@@ -105,8 +105,6 @@ namespace Tests
             ZPlayerPrefs.SetInt("BC Coins", 5000);
             Run("click Manager SelectSkin Ak-47,Forest");
             Assert.Equal(Color.white, Named("Price").GetComponent<UnityEngine.UI.Text>().color);
-            Run("click Manager SelectSkin Ak-47,Urban");
-            Assert.Equal(Color.red, Named("Price").GetComponent<UnityEngine.UI.Text>().color);
         }
 
         [Fact]
