@@ -271,7 +271,7 @@ namespace UnityEngine
 
         // Copies a whole hierarchy with its components and public fields; references into the
         // copied hierarchy point at the copy, others stay shared.
-        internal static T Copy<T>(T original, Vector3? position, Quaternion rotation) where T : Object
+        internal static T Copy<T>(T original, Vector3 position, Quaternion rotation) where T : Object
         {
             GameObject source = original as GameObject ?? ((Component)(Object)original).gameObject;
             Dictionary<Object, Object> map = new Dictionary<Object, Object>(ReferenceEqualityComparer.Instance);
@@ -301,11 +301,8 @@ namespace UnityEngine
             }
             GameObject root = copies[0];
             root.name = source.name + "(Clone)";
-            if (position.HasValue)
-            {
-                root.transform.localPosition = position.Value;
-                root.transform.localRotation = rotation;
-            }
+            root.transform.localPosition = position;
+            root.transform.localRotation = rotation;
             foreach (GameObject d in copies)
                 if (d.activeInHierarchy)
                     foreach (MonoBehaviour b in d.components.OfType<MonoBehaviour>().ToList()) Activate(b);

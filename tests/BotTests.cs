@@ -6,8 +6,6 @@ namespace Tests
 {
     public class BotTests : HostTest
     {
-        static Bot[] Bots => GameObject.FindGameObjectsWithTag("Player").Select(p => p.GetComponent<Bot>()).Where(b => b != null).ToArray();
-
         [Fact]
         public void BotsArmThemselvesFightAndThinTheField()
         {

@@ -6,7 +6,6 @@ namespace Tests
 {
     public class CombatTests : HostTest
     {
-        static bool Shown(string name) => Engine.Objects.Any(o => o.name == name && o.activeInHierarchy);
         static WeaponsManager Weapons => Me.GetComponent<Player>().playerCamera.transform.GetChild(0).GetComponent<WeaponsManager>();
         static Weapon Gun => Me.GetComponent<Player>().currentWeapon;
 
@@ -24,7 +23,7 @@ namespace Tests
         // One of the calm bots, standing in front of the player at that distance.
         static Bot Target(float distance)
         {
-            Bot bot = GameObject.FindGameObjectsWithTag("Player").Select(p => p.GetComponent<Bot>()).First(b => b != null && b.transform.position.y > 800);
+            Bot bot = Bots.First(b => b.transform.position.y > 800);
             bot.transform.position = Me.transform.position + Me.transform.forward * distance;
             return bot;
         }

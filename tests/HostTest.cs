@@ -36,6 +36,7 @@ namespace Tests
         }
 
         protected static GameObject Named(string name) => Engine.Objects.First(o => o.name == name);
+        protected static bool Shown(string name) => Engine.Objects.Any(o => o.name == name && o.activeInHierarchy);
         protected static string Text(string name) => Named(name).GetComponent<UnityEngine.UI.Text>().text;
         protected static T Manager<T>() => GameObject.FindGameObjectWithTag("Manager").GetComponent<T>();
 
@@ -49,10 +50,12 @@ namespace Tests
             return Me;
         }
 
+        protected static Bot[] Bots => GameObject.FindGameObjectsWithTag("Player").Select(p => p.GetComponent<Bot>()).Where(b => b != null).ToArray();
+
         // Bots stop where they are, high up and far away, so the player's own jobs run alone.
         protected static void CalmBots()
         {
-            foreach (Bot bot in GameObject.FindGameObjectsWithTag("Player").Select(p => p.GetComponent<Bot>()).Where(b => b != null))
+            foreach (Bot bot in Bots)
             {
                 bot.GetComponent<BotControllerOptimized>().enabled = false;
                 bot.transform.position = new Vector3(bot.transform.position.x, 900, bot.transform.position.z);

@@ -6,8 +6,6 @@ namespace Tests
 {
     public class HudTests : HostTest
     {
-        static bool Shown(string name) => Engine.Objects.Any(o => o.name == name && o.activeInHierarchy);
-
         [Fact]
         public void PauseStopsTheControlsUntilResumed()
         {

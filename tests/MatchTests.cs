@@ -7,8 +7,6 @@ namespace Tests
 {
     public class MatchTests : HostTest
     {
-        static bool Shown(string name) => Engine.Objects.Any(o => o.name == name && o.activeInHierarchy);
-
         [Fact]
         public void MatchStartsWithThirtyPlayersInTheSkyItemsInTownsAndTheHud()
         {

@@ -8,7 +8,6 @@ namespace Tests
     public class MenuTests : HostTest
     {
         static LoadoutManager Loadout => Named("Manager").GetComponent<LoadoutManager>();
-        static bool Shown(string name) => Engine.Objects.Any(o => o.name == name && o.activeInHierarchy);
         static Material ModelMaterial(string weapon) =>
             Engine.Objects.First(o => o.name == weapon && o.GetComponent<MeshRenderer>() != null).GetComponent<MeshRenderer>().material;
 
