@@ -50,7 +50,7 @@ public class Bot : MonoBehaviour
 
     /// <summary>
     /// Only damage and injure are used; bone, direction and force are ignored. Health can go below
-    /// zero, and any hit that leaves it at or under zero kills.
+    /// zero, and the hit that first takes it to zero or under kills.
     /// </summary>
     public void Damage(int damage, string bone, Vector3 direction, int force, bool injure)
     {
@@ -61,7 +61,7 @@ public class Bot : MonoBehaviour
             injured = true;
         }
 
-        if (health <= 0)
+        if (health <= 0 && health + damage > 0)
         {
             // The body is spawned before Death destroys this object, while transform is still
             // valid.

@@ -69,8 +69,9 @@ public class BotController : MonoBehaviour
     bool stuck;
     bool shooting;
 
-    bool canRotateIfStuck;
+    bool canRotateIfStuck = true;
     Vector3 stuckRotation;
+    IEnumerator cantGetThisItem;
 
     void Start()
     {
@@ -133,7 +134,7 @@ public class BotController : MonoBehaviour
             }
             else if (state == State.Walking)
             {
-                if(injured)
+                if(!injured)
                 {
                     currentSpeed = walkSpeed;
                 }
@@ -164,9 +165,9 @@ public class BotController : MonoBehaviour
                 if(canDirectionIfShooting)
                 {
                     // Random.Range(1, 2) on ints is always 1, so the strafe direction changes
-                    // every second. Its x and z components come from -1 or 0 only.
+                    // every second. Its x and z components come from -1, 0 or 1.
                     StartCoroutine(RandomDirection(Random.Range(1, 2)));
-                    randomMoveDirection = new Vector3(Random.Range(-1, 1), -1, Random.Range(-1, 1));
+                    randomMoveDirection = new Vector3(Random.Range(-1, 2), -1, Random.Range(-1, 2));
                 }
                 moveDirection = new Vector3(transform.forward.x, -1, transform.forward.z);
                 // The strafe direction replaces the forward vector computed just above.
@@ -213,9 +214,9 @@ public class BotController : MonoBehaviour
         }
         else if (!parachute.landed)
         {
-            // Only a positive x difference steers; on the other side horizontal drift stops and
-            // the bot drops straight down.
-            if (targetPosition.x - transform.position.x > 2f)
+            // The bot glides on until it is within 2 units of the target across the ground, then
+            // horizontal drift stops and it drops straight down.
+            if (new Vector2(targetPosition.x - transform.position.x, targetPosition.z - transform.position.z).magnitude > 2f)
             {
                 moveDirection = new Vector3(transform.forward.x, moveDirection.y, transform.forward.z);
                 moveDirection.x *= currentSpeed;
@@ -300,22 +301,26 @@ public class BotController : MonoBehaviour
 
             float distance = Vector3.Distance(transform.position, closestItem.transform.position);
 
-            // Inside 6 units a 6-second timer starts that takes the item anyway; a new timer can
-            // start each frame the bot stays in range.
+            // Inside 6 units one 6-second timer starts that takes the item anyway; leaving that
+            // range or reaching the item stops it.
             if (distance < 6f)
             {
-                StartCoroutine(CantGetThisItem());
+                if (cantGetThisItem == null)
+                {
+                    cantGetThisItem = CantGetThisItem();
+                    StartCoroutine(cantGetThisItem);
+                }
             }
-            else
+            else if (cantGetThisItem != null)
             {
-                // StopCoroutine with a fresh enumerator matches no running timer, so timers
-                // already started still finish.
-                StopCoroutine(CantGetThisItem());
+                StopCoroutine(cantGetThisItem);
+                cantGetThisItem = null;
             }
 
             if (distance < 3f)
             {
-                StopCoroutine(CantGetThisItem());
+                StopCoroutine(cantGetThisItem);
+                cantGetThisItem = null;
 
                 Item itm = closestItem.GetComponent<Item>();
 
@@ -562,6 +567,7 @@ public class BotController : MonoBehaviour
     IEnumerator CantGetThisItem()
     {
         yield return new WaitForSeconds(6f);
+        cantGetThisItem = null;
 
         if(closestItem != null)
         {

@@ -82,7 +82,7 @@ public class BotManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Throws when no Item-tagged objects exist, unlike FindClosestItem.
+    /// Returns fromPosition when no Item-tagged objects exist.
     /// </summary>
     public Vector3 FindClosestItemPosition(Vector3 fromPosition)
     {
@@ -104,7 +104,7 @@ public class BotManager : MonoBehaviour
             }
         }
 
-        return closestItem.transform.position;
+        return closestItem != null ? closestItem.transform.position : fromPosition;
     }
     
     /// <summary>

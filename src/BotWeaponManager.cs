@@ -15,15 +15,16 @@ public class BotWeaponManager : MonoBehaviour {
 
 
     /// <summary>
-    /// The checks run in order: fill an empty primary slot, then an empty secondary slot, then add
-    /// ammo to a weapon already held, and only then replace the current weapon.
+    /// The checks run in order: fill an empty primary slot, then an empty secondary slot with
+    /// another weapon, then add ammo to a weapon already held, and only then replace the current
+    /// weapon.
     /// </summary>
     public void AddWeapon(string weaponName, int currentMagazine, int totalBullets) {
 
         if (primaryWeapon == null) {
             AddWeapon(weaponName, currentMagazine, totalBullets, 0);
         }
-        else if (secondaryWeapon == null) {
+        else if (secondaryWeapon == null && weaponName != primaryWeapon.name) {
             // Filling the secondary slot is refused while the current weapon is shooting or
             // reloading, and the pickup is then ignored.
             if (currentWeapon != null && !currentWeapon.GetComponent<BotWeapon>().shooting && !currentWeapon.GetComponent<BotWeapon>().reloading) {

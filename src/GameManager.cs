@@ -499,8 +499,8 @@ public class GameManager : MonoBehaviour
     public void DamagePain()
     {
         painImage.color = new Color(0.25f, 0, 0, 1);
-        if (Random.value > 0.5f) localPlayer.GetComponent<Look>().Recoil(Random.Range(-1, 1), 0);
-        else localPlayer.GetComponent<Look>().Recoil(Random.Range(-1, 1), 1);
+        if (Random.value > 0.5f) localPlayer.GetComponent<Look>().Recoil(Random.Range(-1, 2), 0);
+        else localPlayer.GetComponent<Look>().Recoil(Random.Range(-1, 2), 1);
         PainSound();
     }
 

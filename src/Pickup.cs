@@ -64,9 +64,9 @@ public class Pickup : MonoBehaviour
                 {
                     WeaponItem weaponItem = item.GetComponent<WeaponItem>();
                     transform.GetChild(0).GetComponent<WeaponsManager>().AddWeapon(item.itemName, weaponItem.currentMagazine, weaponItem.totalBullets);
+                    item.PickupInteract();
+                    player.PickupSound();
                 }
-                item.PickupInteract();
-                player.PickupSound();
             }
         }
         // If item is gear. //

@@ -119,9 +119,10 @@ public class TerrainGeneration : MonoBehaviour
                 }
 
                 // Road splat map generation //
-                float roadValue = roadMap.GetPixel(y, x).grayscale;
+                float roadValue = GenerateRoadSplatMap ? roadMap.GetPixel(y, x).grayscale : 0;
 
-                // The road value scales down layers 0 to 3. Layer 4 keeps its weight.
+                // With road generation on, the road value scales down layers 0 to 3. Layer 4 keeps
+                // its weight.
                 for (int i = 0; i <= 3; i++)
                 {
                     splatWeights[i] *= 1 - roadValue;

@@ -167,10 +167,12 @@ public class Weapon : MonoBehaviour
 
     /// <summary>
     /// OnEnable runs again each time WeaponsManager turns this weapon back on, so it refreshes the
-    /// UI, resets aiming and plays the deploy animation.
+    /// UI, resets aiming, ends a fire cooldown cut off by the switch and plays the deploy
+    /// animation.
     /// </summary>
     void OnEnable()
     {
+        canShoot = true;
         manager = GameObject.FindGameObjectWithTag("Manager").GetComponent<GameManager>();
         control = GameObject.FindGameObjectWithTag("Manager").GetComponent<ControlManager>();
 
@@ -311,10 +313,8 @@ public class Weapon : MonoBehaviour
 
                 currentMagazine--;
 
-                // The && binds tighter than ||, so control.aiming is only checked together with
-                // the holographic sight; any other active sight takes this branch even when not
-                // aiming.
-                if (acogSight.activeInHierarchy || redDotSight.activeInHierarchy || scopeSight.activeInHierarchy || holographicSight.activeInHierarchy && control.aiming)
+                // Any active sight takes this branch only while aiming.
+                if ((acogSight.activeInHierarchy || redDotSight.activeInHierarchy || scopeSight.activeInHierarchy || holographicSight.activeInHierarchy) && control.aiming)
                 {
                     // Inside this branch the kick height is halved compared to the plain branch.
                     // Example: recoilFactor.y 2, correction 1 gives -0.01 here and -0.02 there.
@@ -340,9 +340,11 @@ public class Weapon : MonoBehaviour
                         }
                     }
 
-                    else
+                    else if (muzzleFlash != null)
                     {
-                        LocalShotSound();
+                        muzzleFlash.enabled = true;
+
+                        muzzleFlash.transform.Rotate(0, 0, Random.Range(-180, 180));
                     }
                 }
 
@@ -478,7 +480,7 @@ public class Weapon : MonoBehaviour
         // Random.Range with int arguments returns a whole angle from -60 up to but not including
         // -40, because the upper bound is excluded for ints.
         shellEjectionPort.localRotation = Quaternion.Euler(0, 0, Random.Range(-40, -60));
-        emptyShell.transform.Rotate(Random.Range(-60, 60), Random.Range(-60, 60), 0);
+        shell.transform.Rotate(Random.Range(-60, 60), Random.Range(-60, 60), 0);
 
         shell.GetComponent<Rigidbody>().AddForce(shellEjectionPort.up * shellEjectForce, ForceMode.Impulse);
         shell.GetComponent<Rigidbody>().AddTorque(shell.transform.right * Random.Range(-shellEjectForce * 10, shellEjectForce * 10), ForceMode.Impulse);

@@ -11,9 +11,9 @@ public class WeaponsManager : MonoBehaviour
     public Item[] weaponPickups;
 
     /// <summary>
-    /// The first pickup fills the primary slot. The second fills the secondary slot only if the
-    /// current gun is not firing or reloading. A duplicate of a weapon already held only adds its
-    /// reserve ammo. A third, different weapon replaces the current one.
+    /// The first pickup fills the primary slot. A second, different one fills the secondary slot
+    /// only if the current gun is not firing or reloading. A duplicate of a weapon already held
+    /// only adds its reserve ammo. A third, different weapon replaces the current one.
     /// </summary>
     public void AddWeapon(string weaponName, int currentMagazine, int totalBullets)
     {
@@ -22,7 +22,7 @@ public class WeaponsManager : MonoBehaviour
             AddWeapon(weaponName, currentMagazine, totalBullets, 0);
         }
 
-        else if (secondaryWeapon == null)
+        else if (secondaryWeapon == null && weaponName != primaryWeapon.name)
         {
             if (currentWeapon != null && !currentWeapon.GetComponent<Weapon>().shooting && !currentWeapon.GetComponent<Weapon>().reloading)
             {
@@ -60,9 +60,9 @@ public class WeaponsManager : MonoBehaviour
 
     public void SwitchWeapons()
     {
-        // Switching is ignored while the current gun is firing or reloading, so a Reload coroutine
-        // is not cut off by the weapon being deactivated.
-        if (!currentWeapon.GetComponent<Weapon>().shooting && !currentWeapon.GetComponent<Weapon>().reloading)
+        // Switching is ignored with the secondary slot empty, or while the current gun is firing or
+        // reloading, so a Reload coroutine is not cut off by the weapon being deactivated.
+        if (secondaryWeapon != null && !currentWeapon.GetComponent<Weapon>().shooting && !currentWeapon.GetComponent<Weapon>().reloading)
         {
             if (currentWeapon == primaryWeapon)
             {

@@ -69,6 +69,34 @@ namespace Tests
             Assert.Equal(0, Engine.ExceptionCount);
         }
 
+        [Fact]
+        public void ABotHitAgainInTheFrameItDiesLeavesOneBodyAndDropsItsThingsOnce()
+        {
+            StartMatch();
+            CalmBots();
+            LandAt(0, 60);
+            Bot bot = Bots[0];
+            bot.transform.position = Me.transform.position + new Vector3(0, 0, 5);
+            bot.playerWeapons.GetComponent<BotWeaponManager>().AddWeapon("Sks", 10, 20);
+            bot.currentWeapon = bot.playerWeapons.GetComponent<BotWeaponManager>().currentWeapon.GetComponent<BotWeapon>();
+            bot.Damage(200, "Head", Vector3.zero, 0, false);
+            bot.Damage(2, "Gas", Vector3.zero, 0, false);
+            Run("run 0.05");
+            Assert.Single(Engine.Objects, o => o.name == "Dead Bot(Clone)");
+            Assert.Single(GameObject.FindGameObjectsWithTag("Item"), i => Vector3.Distance(i.transform.position, Me.transform.position) < 7);
+        }
+
+        [Fact]
+        public void ABotPickingUpTheWeaponItHoldsOnlyGainsItsAmmo()
+        {
+            StartMatch();
+            BotWeaponManager weapons = Bots[0].playerWeapons.GetComponent<BotWeaponManager>();
+            weapons.AddWeapon("Sks", 10, 20);
+            weapons.AddWeapon("Sks", 5, 30);
+            BotWeapon sks = weapons.primaryWeapon.GetComponent<BotWeapon>();
+            Assert.Equal((null, 10, 50), (weapons.secondaryWeapon, sks.currentMagazine, sks.totalBullets));
+        }
+
         [Theory]
         [InlineData(0, 0, 50)]
         [InlineData(1, 0, 40)]

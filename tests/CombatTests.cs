@@ -206,6 +206,8 @@ namespace Tests
         public void SwitchingSwapsTheSlotsUnlessFiring()
         {
             Armed("Ak-47");
+            Run("click Manager SwitchWeapons", "run 0.1");
+            Assert.Equal(("Ak-47", 0), (Text("Weapon Name"), Engine.ExceptionCount));
             Weapons.AddWeapon("M1911", 0, 14);
             Run("run 0.1", "click Manager SwitchWeapons", "run 0.1");
             Assert.Equal("Ak-47", Text("Weapon Name"));
@@ -215,6 +217,12 @@ namespace Tests
             Assert.Equal("Ak-47", Text("Weapon Name"));
             Run("click Manager SwitchWeapons", "run 0.1");
             Assert.Equal("1911", Text("Weapon Name"));
+
+            // Switched away within the fire cooldown, the pistol still fires when it comes back.
+            Run("click Manager ActionPress", "run 0.02", "click Manager ActionRelease", "run 0.02", "click Manager SwitchWeapons", "run 0.5", "click Manager SwitchWeapons", "run 0.1");
+            int loaded = Gun.currentMagazine;
+            Fire();
+            Assert.Equal(loaded - 1, Gun.currentMagazine);
         }
 
         [Fact]

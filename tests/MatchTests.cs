@@ -185,6 +185,13 @@ namespace Tests
             PutInFront("Acog");
             Run("run 0.1", "click Manager Pickup", "click Manager ShowAttachmentsMenu", "run 0.1");
             Assert.True(Shown("Acog"));
+
+            // A weapon is left on the ground while the held one fires, and taken after.
+            GameObject sks = PutInFront("Sks");
+            Run("click Manager HideAttachmentsMenu", "run 0.1", "click Manager ActionPress", "run 0.05", "click Manager Pickup", "click Manager ActionRelease", "run 0.1");
+            Assert.True(sks.activeSelf);
+            Run("click Manager Pickup", "run 0.1");
+            Assert.Equal("Sks", Text("Weapon Name"));
         }
 
         [Fact]
@@ -197,12 +204,14 @@ namespace Tests
             Run("run 0.1");
             weapons.AddWeapon("Ak-47", 30, 60);
             Run("run 0.1");
+            weapons.AddWeapon("Ak-47", 30, 60);
+            Assert.Equal((null, 120), (weapons.secondaryWeapon, weapons.primaryWeapon.GetComponent<Weapon>().totalBullets));
             weapons.AddWeapon("M1911", 7, 14);
             Run("run 0.1");
             Assert.Equal(("Ak-47", "M1911", "M1911"), (weapons.primaryWeapon.name, weapons.secondaryWeapon.name, weapons.currentWeapon.name));
 
             weapons.AddWeapon("Ak-47", 30, 60);
-            Assert.Equal(120, weapons.primaryWeapon.GetComponent<Weapon>().totalBullets);
+            Assert.Equal(180, weapons.primaryWeapon.GetComponent<Weapon>().totalBullets);
 
             weapons.AddWeapon("Shotgun", 5, 10);
             Run("run 0.1");
