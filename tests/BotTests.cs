@@ -73,17 +73,15 @@ namespace Tests
         public void ABotHitAgainInTheFrameItDiesLeavesOneBodyAndDropsItsThingsOnce()
         {
             StartMatch();
-            CalmBots();
-            LandAt(0, 60);
             Bot bot = Bots[0];
-            bot.transform.position = Me.transform.position + new Vector3(0, 0, 5);
+            Vector3 where = bot.transform.position;
             bot.playerWeapons.GetComponent<BotWeaponManager>().AddWeapon("Sks", 10, 20);
             bot.currentWeapon = bot.playerWeapons.GetComponent<BotWeaponManager>().currentWeapon.GetComponent<BotWeapon>();
             bot.Damage(200, "Head", Vector3.zero, 0, false);
             bot.Damage(2, "Gas", Vector3.zero, 0, false);
             Run("run 0.05");
             Assert.Single(Engine.Objects, o => o.name == "Dead Bot(Clone)");
-            Assert.Single(GameObject.FindGameObjectsWithTag("Item"), i => Vector3.Distance(i.transform.position, Me.transform.position) < 7);
+            Assert.Single(GameObject.FindGameObjectsWithTag("Item"), i => Vector3.Distance(i.transform.position, where) < 2);
         }
 
         [Fact]
