@@ -49,7 +49,7 @@ public class ControlManager : MonoBehaviour {
 
         // Aiming is cancelled while the current weapon reloads.
         if(player != null && player.currentWeapon != null) {
-            if(player.currentWeapon.GetComponent<Weapon>().reloading) {
+            if(player.currentWeapon.reloading) {
                 aiming = false;
             }
         }
@@ -125,8 +125,8 @@ public class ControlManager : MonoBehaviour {
     public void Reload() {
         // A reload starts only when a weapon is held, its magazine is below magazineSize, reserve
         // ammo is above 0 and the weapon is neither reloading nor shooting.
-        if(player.currentWeapon != null && player.currentWeapon.GetComponent<Weapon>().currentMagazine < player.currentWeapon.GetComponent<Weapon>().magazineSize && player.currentWeapon.GetComponent<Weapon>().totalBullets > 0 && !player.currentWeapon.GetComponent<Weapon>().reloading && !player.currentWeapon.GetComponent<Weapon>().shooting) {
-            player.currentWeapon.GetComponent<Weapon>().StartCoroutine("Reload");
+        if(player.currentWeapon != null && player.currentWeapon.currentMagazine < player.currentWeapon.magazineSize && player.currentWeapon.totalBullets > 0 && !player.currentWeapon.reloading && !player.currentWeapon.shooting) {
+            player.currentWeapon.StartCoroutine("Reload");
         }
     }
     

@@ -63,7 +63,7 @@ public class MenuManager : MonoBehaviour {
         Application.targetFrameRate = 60;
         QualitySettings.vSyncCount = 0;
         QualitySettings.antiAliasing = 0;
-        Screen.sleepTimeout = (int)SleepTimeout.NeverSleep;
+        Screen.sleepTimeout = SleepTimeout.NeverSleep;
     }
 
     private void Start() {

@@ -49,8 +49,8 @@ public class TerrainGeneration : MonoBehaviour
         {
             for (int x = 0; x < terrainData.alphamapWidth; x++)
             {
-                float normalizedY = (float)y / (float)terrainData.alphamapHeight;
-                float normalizedX = (float)x / (float)terrainData.alphamapWidth;
+                float normalizedY = (float)y / terrainData.alphamapHeight;
+                float normalizedX = (float)x / terrainData.alphamapWidth;
 
                 // Alphamap fractions are scaled to heightmap samples. y comes first here and in
                 // the steepness and mask lookups.

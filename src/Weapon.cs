@@ -463,7 +463,7 @@ public class Weapon : MonoBehaviour
         bulletPos.y += Random.Range(-spread, spread);
         bulletPos.z += Random.Range(-spread, spread);
 
-        GameObject bullet_Bullet = (GameObject)Instantiate(bullet, transform.position, transform.rotation);
+        GameObject bullet_Bullet = Instantiate(bullet, transform.position, transform.rotation);
         bullet_Bullet.GetComponent<Rigidbody>().AddForce(bulletPos * bulletSpeed, ForceMode.Impulse);
         bullet_Bullet.GetComponent<Bullet>().damage = damage;
         bullet_Bullet.GetComponent<Bullet>().force = force;
@@ -476,7 +476,7 @@ public class Weapon : MonoBehaviour
     {
         yield return new WaitForSeconds(delay);
 
-        GameObject shell = (GameObject)Instantiate(emptyShell, shellEjectionPort.position, shellEjectionPort.rotation);
+        GameObject shell = Instantiate(emptyShell, shellEjectionPort.position, shellEjectionPort.rotation);
         // Random.Range with int arguments returns a whole angle from -60 up to but not including
         // -40, because the upper bound is excluded for ints.
         shellEjectionPort.localRotation = Quaternion.Euler(0, 0, Random.Range(-40, -60));
@@ -523,7 +523,7 @@ public class Weapon : MonoBehaviour
 
     void BulletHole(Vector3 position, Quaternion rotation)
     {
-        GameObject localBulletHole = (GameObject)Instantiate(bulletHole, position, rotation);
+        GameObject localBulletHole = Instantiate(bulletHole, position, rotation);
         localBulletHole.transform.localScale = localBulletHole.transform.localScale * Random.Range(0.8f, 1.2f);
         localBulletHole.transform.Rotate(0, Random.Range(-180, 180), 0);
         Destroy(localBulletHole, 5);
@@ -531,7 +531,7 @@ public class Weapon : MonoBehaviour
 
     void DirtBulletHole(Vector3 position, Quaternion rotation)
     {
-        GameObject localDirtBulletHole = (GameObject)Instantiate(dirtBulletHole, position, rotation);
+        GameObject localDirtBulletHole = Instantiate(dirtBulletHole, position, rotation);
         localDirtBulletHole.transform.localScale = localDirtBulletHole.transform.localScale * Random.Range(1f, 2f);
         localDirtBulletHole.transform.Rotate(0, Random.Range(-180, 180), 0);
         Destroy(localDirtBulletHole, 5);
@@ -539,7 +539,7 @@ public class Weapon : MonoBehaviour
 
     void ConcreteBulletHole(Vector3 position, Quaternion rotation)
     {
-        GameObject localConcreteBulletHole = (GameObject)Instantiate(concreteBulletHole, position, rotation);
+        GameObject localConcreteBulletHole = Instantiate(concreteBulletHole, position, rotation);
         localConcreteBulletHole.transform.localScale = localConcreteBulletHole.transform.localScale * Random.Range(1f, 2f);
         localConcreteBulletHole.transform.Rotate(0, Random.Range(-180, 180), 0);
         Destroy(localConcreteBulletHole, 5);
@@ -547,7 +547,7 @@ public class Weapon : MonoBehaviour
 
     void MetalBulletHole(Vector3 position, Quaternion rotation)
     {
-        GameObject localMetalBullletHole = (GameObject)Instantiate(metalBulletHole, position, rotation);
+        GameObject localMetalBullletHole = Instantiate(metalBulletHole, position, rotation);
         localMetalBullletHole.transform.localScale = localMetalBullletHole.transform.localScale * Random.Range(0.8f, 1.2f);
         localMetalBullletHole.transform.Rotate(0, Random.Range(-180, 180), 0);
         Destroy(localMetalBullletHole, 5);
@@ -555,7 +555,7 @@ public class Weapon : MonoBehaviour
 
     void Blood(Vector3 position, Quaternion rotation)
     {
-        GameObject localBlood = (GameObject)Instantiate(blood, position, rotation);
+        GameObject localBlood = Instantiate(blood, position, rotation);
         Destroy(localBlood, 1);
     }
 

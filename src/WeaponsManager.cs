@@ -146,7 +146,7 @@ public class WeaponsManager : MonoBehaviour
         {
             if (item.itemName == weaponName)
             {
-                GameObject itemDrop = Instantiate(item.gameObject, transform.position, Quaternion.identity) as GameObject;
+                GameObject itemDrop = Instantiate(item.gameObject, transform.position, Quaternion.identity);
                 // The drop height is set 0.9 below the root's position, while x and z come from
                 // this object.
                 Vector3 dropPos = new Vector3(transform.position.x, transform.root.position.y - 0.9f, transform.position.z);
