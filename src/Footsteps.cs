@@ -63,7 +63,6 @@ public class Footsteps : MonoBehaviour {
         AudioSource count = GetComponent<AudioSource>();
 
         RaycastHit hit;
-        hit = new RaycastHit();
 
         // If the ray hits nothing, the previous clip is replayed.
         if(Physics.Raycast(transform.position, Vector3.down, out hit)) {

@@ -171,8 +171,7 @@ public class GameManager : MonoBehaviour
     public void SpawnPlayer() //spawnar o jogador
     {
         Vector3 randomPoint = new Vector3(Random.Range(-350, 350), Random.Range(300, 320), Random.Range(-350, 350)); //spawn the player in a random position
-        GameObject newPlayer = Instantiate(player, randomPoint, Quaternion.identity);
-        localPlayer = newPlayer;
+        localPlayer = Instantiate(player, randomPoint, Quaternion.identity);
         ResetHud(); //places all the UI in its original place (game reset)
     }
     public void SpawnBots() //spawnar os bots
@@ -409,8 +408,6 @@ public class GameManager : MonoBehaviour
 
     public void ShowDamageIndicator(Vector3 direction)
     {
-        Player player = localPlayer.GetComponent<Player>();
-
         Vector3 localHit = localPlayer.transform.InverseTransformDirection(direction);
         float angle = Mathf.Atan2(-localHit.x, localHit.z) * Mathf.Rad2Deg;
         damageIndicator.eulerAngles = new Vector3(0, 0, angle);

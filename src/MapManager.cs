@@ -45,7 +45,6 @@ public class MapManager : MonoBehaviour {
                 Vector2 pos2D = new Vector2(pos.x, pos.z);
 
                 playerMarker.anchoredPosition = pos2D;
-                playerMarker.anchoredPosition = pos2D;
                 // The minimap moves opposite to the player so the player stays centred on it.
                 miniMap.anchoredPosition = -pos2D;
             }

@@ -104,7 +104,7 @@ public class MenuManager : MonoBehaviour {
         }
 
         graphicsQualityValue.text = graphicsQualitySlider.value.ToString();
-        lookSensitivityValue.text = lookSensitivitySlider.value.ToString("F1"); ;
+        lookSensitivityValue.text = lookSensitivitySlider.value.ToString("F1");
         renderingDistanceValue.text = renderingDistanceSlider.value.ToString();
         resolutionScaleValue.text = resolutionScaleSlider.value.ToString() + "%";
         bcCoins.text = ZPlayerPrefs.GetInt("BC Coins").ToString();

@@ -195,8 +195,7 @@ public class TerrainGeneration : MonoBehaviour
 
         for (int i = 0; i < terrainData.treeInstances.Length; i++)
         {
-            TreeInstance tree = new TreeInstance();
-            tree = terrainData.treeInstances[i];
+            TreeInstance tree = terrainData.treeInstances[i];
             Vector3 worldTreePosition = tree.position;
             // Tree positions are 0 to 1 fractions of terrain size, converted to world space for
             // sampling.
@@ -209,7 +208,6 @@ public class TerrainGeneration : MonoBehaviour
                 updatedTreeInstances.Add(tree);
             }
         }
-        terrainData.treeInstances = new TreeInstance[updatedTreeInstances.Count];
         terrainData.treeInstances = (TreeInstance[])updatedTreeInstances.ToArray(typeof(TreeInstance));
         // Flush makes the terrain show the new tree list.
         currentTerrain.Flush();

@@ -32,7 +32,6 @@ public class TerrainSurface : MonoBehaviour
     {
         Terrain terrain = Terrain.activeTerrain;
         TerrainData terrainData = terrain.terrainData;
-        Vector3 terrainPos = terrain.transform.position;
         // This overload takes alphamap cell indices directly, with no world conversion.
         int mapX = (int)index.x;
         int mapZ = (int)index.y;

@@ -433,7 +433,7 @@ public class Weapon : MonoBehaviour
         else
         {
             transform.GetChild(0).transform.localPosition = Vector3.Lerp(transform.GetChild(0).transform.localPosition, Vector3.zero, 6 * Time.deltaTime);
-            transform.GetChild(0).transform.localRotation = Quaternion.Lerp(transform.GetChild(0).transform.localRotation, Quaternion.Euler(0, 0, 0), 6 * Time.deltaTime);
+            transform.GetChild(0).transform.localRotation = Quaternion.Lerp(transform.GetChild(0).transform.localRotation, Quaternion.identity, 6 * Time.deltaTime);
 
             if (muzzleFlash != null)
             {
