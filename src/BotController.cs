@@ -50,7 +50,7 @@ public class BotController : MonoBehaviour
     float currentSpeed;
     float currentGravity;
     bool grounded;
-    bool canDirectionIfShooting = true;
+    bool canChangeDirection = true;
 
     CharacterController controller;
     Parachute parachute;
@@ -59,7 +59,7 @@ public class BotController : MonoBehaviour
     GameObject closestPlayer;
     Vector3 targetPosition;
     Vector3 lookPosition;
-    float mediumAngle;
+    float headingAngle;
 
     Bot bot;
     BotManager botManager;
@@ -162,7 +162,7 @@ public class BotController : MonoBehaviour
         {
             if(shooting)
             {
-                if(canDirectionIfShooting)
+                if(canChangeDirection)
                 {
                     // Random.Range(1, 2) on ints is always 1, so the strafe direction changes
                     // every second. Its x and z components come from -1, 0 or 1.
@@ -193,9 +193,9 @@ public class BotController : MonoBehaviour
                 }
                 else
                 {
-                    // mediumAngle is the angle between movement and aim; under 60 degrees the bot
+                    // headingAngle is the angle between movement and aim; under 60 degrees the bot
                     // runs.
-                    if (mediumAngle < 60)
+                    if (headingAngle < 60)
                     {
                         state = State.Running;
                     }
@@ -420,7 +420,7 @@ public class BotController : MonoBehaviour
                 }
                 else
                 {
-                    if (mediumAngle < 60)
+                    if (headingAngle < 60)
                     {
                         state = State.Running;
                     }
@@ -472,7 +472,7 @@ public class BotController : MonoBehaviour
             position = new Vector3(Mathf.Clamp(position.x, -limit.x, limit.x), position.y, Mathf.Clamp(position.z, -limit.y, limit.y));
             transform.position = position;
 
-            mediumAngle = Vector3.Angle(moveDirection, lookPosition);
+            headingAngle = Vector3.Angle(moveDirection, lookPosition);
 
             if (weaponsManager.currentWeapon != null)
             {
@@ -601,11 +601,11 @@ public class BotController : MonoBehaviour
     }
     IEnumerator RandomDirection(float duration)
     {
-        canDirectionIfShooting = false;
+        canChangeDirection = false;
 
         yield return new WaitForSeconds(duration);
 
-        canDirectionIfShooting = true;
+        canChangeDirection = true;
     }
 
     public float GetLandingHeightPosition(Vector3 position)

@@ -151,7 +151,7 @@ public class BotWeapon : MonoBehaviour
                 {
                     if (bot.health > 0)
                     {
-                        int damageTemp = 0;
+                        int hitDamage = 0;
                         string limb = hit.transform.name;
                         bool fall = false;
 
@@ -163,35 +163,35 @@ public class BotWeapon : MonoBehaviour
                         {
                             if (bot.heavyHelmet.activeInHierarchy)
                             {
-                                damageTemp = damage;
+                                hitDamage = damage;
                             }
                             else if (bot.helmet.activeInHierarchy)
                             {
-                                damageTemp = (int)(damage * 1.2f);
+                                hitDamage = (int)(damage * 1.2f);
                             }
                             else
                             {
-                                damageTemp = damage * 2;
+                                hitDamage = damage * 2;
                             }
                         }
                         else if (hit.transform.name == "Spine" || hit.transform.name == "Middle Spine")
                         {
                             if (bot.heavyChestPlate.activeInHierarchy)
                             {
-                                damageTemp = damage / 2;
+                                hitDamage = damage / 2;
                             }
                             else if (bot.chestPlate.activeInHierarchy)
                             {
-                                damageTemp = (int)(damage / 1.2f);
+                                hitDamage = (int)(damage / 1.2f);
                             }
                             else
                             {
-                                damageTemp = damage;
+                                hitDamage = damage;
                             }
                         }
                         else
                         {
-                            damageTemp = damage / 2;
+                            hitDamage = damage / 2;
                         }
 
                         // Knock-down depends on the weapon's base damage above 30, not on the
@@ -208,7 +208,7 @@ public class BotWeapon : MonoBehaviour
                             }
                         }
 
-                        hit.transform.root.GetComponent<Bot>().Damage(damageTemp, limb, direction, force, fall);
+                        hit.transform.root.GetComponent<Bot>().Damage(hitDamage, limb, direction, force, fall);
                     }
                 }
             }
@@ -244,14 +244,14 @@ public class BotWeapon : MonoBehaviour
         audio.maxDistance = 300f;
         // Distance to the local player sets how muffled the shot sounds.
         float distance = Vector3.Distance(manager.localPlayer.transform.position, transform.position);
-        float ch_upper = 600.0f;
-        float ch_lower = 6000.0f;
+        float farCutoff = 600.0f;
+        float nearCutoff = 6000.0f;
         // This clamp's output is overwritten on the next line.
-        lowPass.cutoffFrequency = Mathf.Clamp(lowPass.cutoffFrequency, ch_lower, ch_upper);
+        lowPass.cutoffFrequency = Mathf.Clamp(lowPass.cutoffFrequency, nearCutoff, farCutoff);
         // t is not clamped, but Mathf.Lerp clamps it. At 1 unit the cutoff is 6000 Hz, at 150.5
         // units about 3300 Hz, and at 300 or more 600 Hz.
         float t = (distance - audio.minDistance) / (audio.maxDistance - audio.minDistance);
-        lowPass.cutoffFrequency = Mathf.Lerp(ch_lower, ch_upper, t);
+        lowPass.cutoffFrequency = Mathf.Lerp(nearCutoff, farCutoff, t);
         audio.Play();
     }
 
@@ -287,34 +287,34 @@ public class BotWeapon : MonoBehaviour
 
     void BulletHole(Vector3 position, Quaternion rotation)
     {
-        GameObject bullet = Instantiate(bulletHole, position, rotation);
-        bullet.transform.localScale *= Random.Range(0.8f, 1.2f);
-        bullet.transform.Rotate(0, Random.Range(-180, 180), 0);
-        Destroy(bullet, 5);
+        GameObject hole = Instantiate(bulletHole, position, rotation);
+        hole.transform.localScale *= Random.Range(0.8f, 1.2f);
+        hole.transform.Rotate(0, Random.Range(-180, 180), 0);
+        Destroy(hole, 5);
     }
 
     void DirtBulletHole(Vector3 position, Quaternion rotation)
     {
-        GameObject dirtBullet = Instantiate(dirtBulletHole, position, rotation);
-        dirtBullet.transform.localScale *= Random.Range(1.0f, 2.0f);
-        dirtBullet.transform.Rotate(0, Random.Range(-180, 180), 0);
-        Destroy(dirtBullet, 5);
+        GameObject dirtHole = Instantiate(dirtBulletHole, position, rotation);
+        dirtHole.transform.localScale *= Random.Range(1.0f, 2.0f);
+        dirtHole.transform.Rotate(0, Random.Range(-180, 180), 0);
+        Destroy(dirtHole, 5);
     }
 
     void ConcreteBulletHole(Vector3 position, Quaternion rotation)
     {
-        GameObject concreteBullet = Instantiate(concreteBulletHole, position, rotation);
-        concreteBullet.transform.localScale *= Random.Range(1.0f, 2.0f);
-        concreteBullet.transform.Rotate(0, Random.Range(-180, 180), 0);
-        Destroy(concreteBullet, 5);
+        GameObject concreteHole = Instantiate(concreteBulletHole, position, rotation);
+        concreteHole.transform.localScale *= Random.Range(1.0f, 2.0f);
+        concreteHole.transform.Rotate(0, Random.Range(-180, 180), 0);
+        Destroy(concreteHole, 5);
     }
 
     void MetalBulletHole(Vector3 position, Quaternion rotation)
     {
-        GameObject metalBullet = Instantiate(metalBulletHole, position, rotation);
-        metalBullet.transform.localScale *= Random.Range(0.8f, 1.2f);
-        metalBullet.transform.Rotate(0, Random.Range(-180, 180), 0);
-        Destroy(metalBullet, 5);
+        GameObject metalHole = Instantiate(metalBulletHole, position, rotation);
+        metalHole.transform.localScale *= Random.Range(0.8f, 1.2f);
+        metalHole.transform.Rotate(0, Random.Range(-180, 180), 0);
+        Destroy(metalHole, 5);
     }
 
     void Blood(Vector3 position, Quaternion rotation)

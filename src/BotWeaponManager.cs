@@ -118,13 +118,13 @@ public class BotWeaponManager : MonoBehaviour {
     private void DropWeapon(string weaponName, int currentMagazine, int totalBullets) {
         foreach (Item item in weaponPickups) {
             if(weaponName == item.itemName) {
-                GameObject i = Instantiate(item.gameObject, transform.position, Quaternion.identity);
+                GameObject itemDrop = Instantiate(item.gameObject, transform.position, Quaternion.identity);
                 // The pickup is placed 0.9 units below the root's height, at this object's x and
                 // z.
                 Vector3 position = new Vector3(transform.position.x, transform.root.position.y - 0.9f, transform.position.z);
-                i.transform.position = position;
-                i.GetComponent<WeaponItem>().currentMagazine = currentMagazine;
-                i.GetComponent<WeaponItem>().totalBullets = totalBullets;
+                itemDrop.transform.position = position;
+                itemDrop.GetComponent<WeaponItem>().currentMagazine = currentMagazine;
+                itemDrop.GetComponent<WeaponItem>().totalBullets = totalBullets;
             }
         }
     }

@@ -92,10 +92,8 @@ public class Bullet : MonoBehaviour {
                     Bot enemy = hit.transform.root.GetComponent<Bot>();
                     Blood(hit.point, Quaternion.FromToRotation(Vector3.up, hit.normal));
 
-                    // headshotDamage holds the damage for whichever zone was hit, not only the
-                    // head.
                     if(enemy.health > 0) {
-                        int headshotDamage = 0;
+                        int hitDamage = 0;
                         string hitPart = hit.transform.name;
                         bool decreaseSpeed = false;
 
@@ -103,11 +101,11 @@ public class Bullet : MonoBehaviour {
                         // 2x. With damage 40 that gives 40, 48 or 80.
                         if (hit.transform.name == "Head") {
                             if(enemy.heavyHelmet.activeInHierarchy) {
-                                headshotDamage = this.damage;
+                                hitDamage = this.damage;
                             } else if(enemy.helmet.activeInHierarchy) {
-                                headshotDamage = (int)(this.damage * 1.2f);
+                                hitDamage = (int)(this.damage * 1.2f);
                             } else {
-                                headshotDamage = this.damage * 2;
+                                hitDamage = this.damage * 2;
                             }
                             
                             manager.StartCoroutine(manager.HitPlayerHeadshotSound());
@@ -120,11 +118,11 @@ public class Bullet : MonoBehaviour {
                             // and truncates, and no plate takes full damage. With damage 40 that
                             // gives 20, 33 or 40.
                             if(enemy.heavyChestPlate.activeInHierarchy) {
-                                headshotDamage = this.damage / 2;
+                                hitDamage = this.damage / 2;
                             } else if (enemy.chestPlate.activeInHierarchy) {
-                                headshotDamage = (int)(this.damage / 1.2f);
+                                hitDamage = (int)(this.damage / 1.2f);
                             } else {
-                                headshotDamage = this.damage;
+                                hitDamage = this.damage;
                             }
                             
                             manager.StartCoroutine(manager.HitPlayerSound());
@@ -133,7 +131,7 @@ public class Bullet : MonoBehaviour {
                         else {
                             // Every other part takes half damage. Leg or knee hits also slow the
                             // bot, but only when the bullet's damage is above 30.
-                            headshotDamage = this.damage / 2;
+                            hitDamage = this.damage / 2;
 
                             if ((hit.transform.name.Contains("Leg") || hit.transform.name.Contains("Knee")) && this.damage > 30) {
                                 decreaseSpeed = true;
@@ -144,7 +142,7 @@ public class Bullet : MonoBehaviour {
                         }
                         
                         //Kill Enemy
-                        if(enemy.health <= headshotDamage) {
+                        if(enemy.health <= hitDamage) {
                             // The kill is counted from health before Damage is applied, so it must
                             // stay ahead of the Damage call below.
                             manager.playersKilled += 1;
@@ -153,7 +151,7 @@ public class Bullet : MonoBehaviour {
 					        ZPlayerPrefs.Save();
                         }
                         
-                        hit.transform.root.GetComponent<Bot>().Damage(headshotDamage, hitPart, transform.forward, force, decreaseSpeed);
+                        hit.transform.root.GetComponent<Bot>().Damage(hitDamage, hitPart, transform.forward, force, decreaseSpeed);
                     }
                 }
                 else if(hit.transform.tag == "Terrain") {
@@ -216,7 +214,7 @@ public class Bullet : MonoBehaviour {
     }
 
 
-    void IngnoreLayers() {
+    void IgnoreLayers() {
         uint diff = (uint)layerMask.value;
         int i = 31;
 
@@ -236,53 +234,53 @@ public class Bullet : MonoBehaviour {
     /// about the surface normal and it is removed after 5 s.
     /// </summary>
     void BulletHole(Vector3 position, Quaternion rotation) {
-        GameObject bullet = Instantiate(bulletHole, position, rotation);
+        GameObject hole = Instantiate(bulletHole, position, rotation);
 
         if(time > 0.9f) {
-            bullet.GetComponent<BulletParticle>().farImpact = true;
+            hole.GetComponent<BulletParticle>().farImpact = true;
         }
         
-        bullet.transform.localScale *= Random.Range(0.8f, 1.2f);
-        bullet.transform.Rotate(0f, Random.Range(-180, 180), 0f);
-        Destroy(bullet, 5f);
+        hole.transform.localScale *= Random.Range(0.8f, 1.2f);
+        hole.transform.Rotate(0f, Random.Range(-180, 180), 0f);
+        Destroy(hole, 5f);
     }
 
     void DirtBulletHole(Vector3 position, Quaternion rotation) {
-        GameObject bullet = Instantiate(dirtBulletHole, position, rotation);
+        GameObject hole = Instantiate(dirtBulletHole, position, rotation);
 
         if(time > 0.9f) {
-            bullet.GetComponent<BulletParticle>().farImpact = true;
+            hole.GetComponent<BulletParticle>().farImpact = true;
         }
 
         // Dirt and concrete effects scale from 1 to 2, while the generic and metal effects scale
         // from 0.8 to 1.2.
-        bullet.transform.localScale *= Random.Range(1f, 2f);
-        bullet.transform.Rotate(0f, Random.Range(-180, 180), 0f);
-        Destroy(bullet, 5f);
+        hole.transform.localScale *= Random.Range(1f, 2f);
+        hole.transform.Rotate(0f, Random.Range(-180, 180), 0f);
+        Destroy(hole, 5f);
     }
 
     void ConcreteBulletHole(Vector3 position, Quaternion rotation) {
-        GameObject bullet = Instantiate(concreteBulletHole, position, rotation);
+        GameObject hole = Instantiate(concreteBulletHole, position, rotation);
 
         if(time > 0.9f) {
-            bullet.GetComponent<BulletParticle>().farImpact = true;
+            hole.GetComponent<BulletParticle>().farImpact = true;
         }
 
-        bullet.transform.localScale *= Random.Range(1f, 2f);
-        bullet.transform.Rotate(0f, Random.Range(-180, 180), 0f);
-        Destroy(bullet, 5f);
+        hole.transform.localScale *= Random.Range(1f, 2f);
+        hole.transform.Rotate(0f, Random.Range(-180, 180), 0f);
+        Destroy(hole, 5f);
     }
 
     void MetalBulletHole(Vector3 position, Quaternion rotation) {
-        GameObject bullet = Instantiate(metalBulletHole, position, rotation);
+        GameObject hole = Instantiate(metalBulletHole, position, rotation);
 
         if(time > 0.9f) {
-            bullet.GetComponent<BulletParticle>().farImpact = true;
+            hole.GetComponent<BulletParticle>().farImpact = true;
         }
 
-        bullet.transform.localScale *= Random.Range(0.8f, 1.2f);
-        bullet.transform.Rotate(0f, Random.Range(-180, 180), 0f);
-        Destroy(bullet, 5f);
+        hole.transform.localScale *= Random.Range(0.8f, 1.2f);
+        hole.transform.Rotate(0f, Random.Range(-180, 180), 0f);
+        Destroy(hole, 5f);
     }
 
     void Blood(Vector3 position, Quaternion rotation) {

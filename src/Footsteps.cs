@@ -60,7 +60,7 @@ public class Footsteps : MonoBehaviour {
 
 
     void Footstep() {
-        AudioSource count = GetComponent<AudioSource>();
+        AudioSource audio = GetComponent<AudioSource>();
 
         RaycastHit hit;
 
@@ -71,18 +71,18 @@ public class Footsteps : MonoBehaviour {
 				// Terrain texture indices 2 and 3 use concrete steps, and all other terrain uses
 				// grass.
 				if(mainTexture == 2 || mainTexture == 3) {
-					count.clip = concreteSteps[Random.Range(0, concreteSteps.Length)];
+					audio.clip = concreteSteps[Random.Range(0, concreteSteps.Length)];
 				} else {
-					count.clip = grassSteps[Random.Range(0, grassSteps.Length)];
+					audio.clip = grassSteps[Random.Range(0, grassSteps.Length)];
 				}
             } else {
-                count.clip = concreteSteps[Random.Range(0, concreteSteps.Length)];
+                audio.clip = concreteSteps[Random.Range(0, concreteSteps.Length)];
             }
         }
         
-        count.volume = 0.4f;
-        count.minDistance = 1f;
-        count.maxDistance = 16f;
-        count.Play();
+        audio.volume = 0.4f;
+        audio.minDistance = 1f;
+        audio.maxDistance = 16f;
+        audio.Play();
     }
 }

@@ -69,7 +69,7 @@ public class Weapon : MonoBehaviour
 
     public GameObject bulletTracer;
 
-    //IronSigts 
+    //Iron Sights 
 
     public GameObject ironSights;
 
@@ -458,15 +458,15 @@ public class Weapon : MonoBehaviour
     {
         // Spread is added to each axis of the forward direction before the impulse, so a wider
         // spread also changes the pellet's speed a little, not just its direction.
-        Vector3 bulletPos = transform.forward;
-        bulletPos.x += Random.Range(-spread, spread);
-        bulletPos.y += Random.Range(-spread, spread);
-        bulletPos.z += Random.Range(-spread, spread);
+        Vector3 bulletDirection = transform.forward;
+        bulletDirection.x += Random.Range(-spread, spread);
+        bulletDirection.y += Random.Range(-spread, spread);
+        bulletDirection.z += Random.Range(-spread, spread);
 
-        GameObject bullet_Bullet = Instantiate(bullet, transform.position, transform.rotation);
-        bullet_Bullet.GetComponent<Rigidbody>().AddForce(bulletPos * bulletSpeed, ForceMode.Impulse);
-        bullet_Bullet.GetComponent<Bullet>().damage = damage;
-        bullet_Bullet.GetComponent<Bullet>().force = force;
+        GameObject spawnedBullet = Instantiate(bullet, transform.position, transform.rotation);
+        spawnedBullet.GetComponent<Rigidbody>().AddForce(bulletDirection * bulletSpeed, ForceMode.Impulse);
+        spawnedBullet.GetComponent<Bullet>().damage = damage;
+        spawnedBullet.GetComponent<Bullet>().force = force;
 
         // Every pellet widens the crosshair, so a shotgun shot widens it 12 times.
         manager.crosshair.AddSpread(crosshairFactor);
@@ -547,10 +547,10 @@ public class Weapon : MonoBehaviour
 
     void MetalBulletHole(Vector3 position, Quaternion rotation)
     {
-        GameObject localMetalBullletHole = Instantiate(metalBulletHole, position, rotation);
-        localMetalBullletHole.transform.localScale = localMetalBullletHole.transform.localScale * Random.Range(0.8f, 1.2f);
-        localMetalBullletHole.transform.Rotate(0, Random.Range(-180, 180), 0);
-        Destroy(localMetalBullletHole, 5);
+        GameObject localMetalBulletHole = Instantiate(metalBulletHole, position, rotation);
+        localMetalBulletHole.transform.localScale = localMetalBulletHole.transform.localScale * Random.Range(0.8f, 1.2f);
+        localMetalBulletHole.transform.Rotate(0, Random.Range(-180, 180), 0);
+        Destroy(localMetalBulletHole, 5);
     }
 
     void Blood(Vector3 position, Quaternion rotation)
